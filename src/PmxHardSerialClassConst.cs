@@ -1,0 +1,9 @@
+namespace PmxSerialLibrary
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class PmxHardSerialClassConst
+    {
+    }
+}
