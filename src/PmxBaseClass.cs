@@ -99,7 +99,7 @@ namespace PmxSerialLibrary
         public const int R_MODEL_VER_ADDR = R_MODEL_NAME_ADDR + R_MODEL_NAME_SIZE;
 
         //Present Value
-        public const int R_PRESENTVALUE_SIZE = 24;
+        public const int R_PRESENTVALUE_SIZE = 25;
         public const int R_PRESENTVALUE_BASE_ADDR = 300;
         /// <summary>
         /// These present-value offsets are relative to R_PRESENTVALUE_BASE_ADDR, not absolute
@@ -830,7 +830,20 @@ namespace PmxSerialLibrary
        
         public short getServoControl(byte id, ref ServoControlParameter retBuf)
         {
-            return 0;
+            PmxCmdClass.PmxReceiveDatas datas = new PmxCmdClass.PmxReceiveDatas();
+            // Reads the 10 bytes from 120, up to the dynamic friction at 128 and 129.
+            short status = p_PmxCmdClass.memReadSynchronize(id, RW_SERVO_BACE_ADDR, RW_DYNAMIC_FRICTION_ADDR + 2 - RW_SERVO_BACE_ADDR, ref datas);
+            if (datas.status == 0)
+            {
+                retBuf.ucRunMode = datas.receiveData[RW_SERVO_RUN_ADDR];
+                retBuf.ucTrajectory = datas.receiveData[RW_SERVO_TRAJECTORY_ADDR - RW_SERVO_BACE_ADDR];
+                retBuf.ucMotionMode = datas.receiveData[RW_SERVO_MODE_ADDR - RW_SERVO_BACE_ADDR];
+                retBuf.uiPwmFrequency = BitConverter.ToUInt16(datas.receiveData, RW_SERVO_FREQUENCY_ADDR - RW_SERVO_BACE_ADDR);
+                retBuf.ucPwmMode = datas.receiveData[RW_SERVO_PWM_MOOD_ADDR - RW_SERVO_BACE_ADDR];
+                retBuf.uigrw_usSF = BitConverter.ToUInt16(datas.receiveData, RW_STATIC_FRICTION_ADDR - RW_SERVO_BACE_ADDR);
+                retBuf.uigrw_usDF = BitConverter.ToUInt16(datas.receiveData, RW_DYNAMIC_FRICTION_ADDR - RW_SERVO_BACE_ADDR);
+            }
+            return status;
         }
 
         public struct ServoControlParameter
@@ -847,7 +860,23 @@ namespace PmxSerialLibrary
     
         public short getPwmControl(byte id, ref PwmControlParameter retBuf)
         {
-            return 0;
+            PmxCmdClass.PmxReceiveDatas datas = new PmxCmdClass.PmxReceiveDatas();
+            // Reads the 16 bytes from 130, up to the default speed at 144 and 145. Mode and change 1
+            // share offset 6.
+            short status = p_PmxCmdClass.memReadSynchronize(id, RW_SUBCOM_BACE_ADDR, RW_SUBCOM_DEFAULT_SP_ADDR + 2 - RW_SUBCOM_BACE_ADDR, ref datas);
+            if (datas.status == 0)
+            {
+                retBuf.uiPwmMin = BitConverter.ToUInt16(datas.receiveData, RW_SUBCOM_PWM_MIN_ADDR);
+                retBuf.uiPwmMax = BitConverter.ToUInt16(datas.receiveData, RW_SUBCOM_PWM_MAX_ADDR - RW_SUBCOM_BACE_ADDR);
+                retBuf.uiPwmCentor = BitConverter.ToUInt16(datas.receiveData, RW_SUBCOM_PWM_CENTOR_ADDR - RW_SUBCOM_BACE_ADDR);
+                retBuf.uiPwmMode = BitConverter.ToUInt16(datas.receiveData, RW_SUBCOM_PWM_MODE_ADDR - RW_SUBCOM_BACE_ADDR);
+                retBuf.uiPwmChange1 = BitConverter.ToUInt16(datas.receiveData, RW_SUBCOM_PWM_CHANGE1_ADDR - RW_SUBCOM_BACE_ADDR);
+                retBuf.uiPwmChange2 = BitConverter.ToUInt16(datas.receiveData, RW_SUBCOM_PWM_CHANGE2_ADDR - RW_SUBCOM_BACE_ADDR);
+                retBuf.uiPwmChange3 = BitConverter.ToUInt16(datas.receiveData, RW_SUBCOM_PWM_CHANGE3_ADDR - RW_SUBCOM_BACE_ADDR);
+                retBuf.ucDefsultStret = BitConverter.ToUInt16(datas.receiveData, RW_SUBCOM_DEFAULT_ST_ADDR - RW_SUBCOM_BACE_ADDR);
+                retBuf.ucDefsultSpeed = BitConverter.ToUInt16(datas.receiveData, RW_SUBCOM_DEFAULT_SP_ADDR - RW_SUBCOM_BACE_ADDR);
+            }
+            return status;
         }
         public struct PwmControlParameter
 	    {
@@ -906,9 +935,7 @@ namespace PmxSerialLibrary
                 retBuf.iInputVolt = BitConverter.ToInt16(datas.receiveData, R_PRESENT_IINPUTVOLT_ADDR);
                 retBuf.iWorkingTime = BitConverter.ToInt16(datas.receiveData, R_PRESENT_IWORKINGTIME_ADDR);
                 retBuf.iEncoderValue = BitConverter.ToUInt16(datas.receiveData, R_PRESENT_ENCODERVALUE_ADDR);
-                // The encoder count is read as 16 unsigned bits, so the int field only ever holds
-                // values from 0 to 65535.
-                retBuf.lEncoderCount = BitConverter.ToUInt16(datas.receiveData, R_PRESENT_ENCODERCOUNT_ADDR);
+                retBuf.lEncoderCount = BitConverter.ToInt32(datas.receiveData, R_PRESENT_ENCODERCOUNT_ADDR);
                 retBuf.ucHallICState = datas.receiveData[24];
                 retBuf.iPwme = BitConverter.ToInt16(datas.receiveData, R_PRESENT_PWM_ADDR);
             }

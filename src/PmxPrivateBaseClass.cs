@@ -309,7 +309,7 @@ namespace PmxSerialLibrary
             w_uiMotorDrvUFETDTime = BitConverter.GetBytes(setBuf.uiMotorDrvUFETDTime);            // 突入電流
             w_uiMotorDrvDFETDTime = BitConverter.GetBytes(setBuf.uiMotorDrvDFETDTime);            // 突入電流
             w_uiSenceShuntRes = BitConverter.GetBytes(setBuf.uiSenceShuntRes);                // 突入電流
-            w_uiSenceVolGain = BitConverter.GetBytes(setBuf.uiSenceVolGain);                 // シャント抵抗アンプゲイン
+            w_uiSenceVolGain = BitConverter.GetBytes(setBuf.uiSenceShuntGain);               // シャント抵抗アンプゲイン
             w_uMechanicalGearRatio = BitConverter.GetBytes(setBuf.uMechanicalGearRatio);           // 機械減速 [ 倍 ]
             w_uiMechanicalGearEffiency = BitConverter.GetBytes(setBuf.uiMechanicalGearEffiency);       // 機械効率
             w_uiBrakeConrolPos = BitConverter.GetBytes(setBuf.uiBrakeConrolPos);                // かかり位置 [msec]

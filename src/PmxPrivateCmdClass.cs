@@ -125,8 +125,15 @@ namespace PmxSerialLibrary
             PmxCmdClass.PmxSendDatas sdat = new PmxCmdClass.PmxSendDatas();
 
             sdat = serialNoSearchCmd();
-
-            return 1;
+            // The reply carries the answering servo's ID in [2] and its serial number as 4 data bytes.
+            byte[] rdat = null;
+            short status = pmxCmdClass.frameSynchronize(sdat.sendData, sdat.sendLength, ref rdat, 8 + 4);
+            if (status == 0)
+            {
+                id = rdat[(int)PmxHardSerialClass.BuffPtr.PtrID];
+                sno = BitConverter.ToUInt32(rdat, 6);
+            }
+            return status;
         }
         //---------------------------------
         public PmxCmdClass.PmxSendDatas installStartCmd(byte id,uint sno)
@@ -211,6 +218,7 @@ namespace PmxSerialLibrary
 
             sdat.sendData[3] = (byte)(1 + 3 + 4);
 
+            sdat.sendData[4] = (byte)SendPCmdList.Correctio;
             sdat.sendData[5] = opsion;
 
             pmxCmdClass.setCRCCCITT(ref sdat.sendData);

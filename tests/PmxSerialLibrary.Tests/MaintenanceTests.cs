@@ -51,6 +51,23 @@ namespace PmxSerialLibrary.Tests
         }
 
         [Fact]
+        public void ConfigValuesRoundTrip()
+        {
+            Config_Value set = new Config_Value
+            {
+                uiMotorRatedVol = 1, uiMotorNoloadCur = 2, uiMotorNoloadSpd = 3, uiMotorRes = 4, uiMotorInrushTorque = 5,
+                uiMotorInrushCurrent = 6, uiMotorDrvUFETDTime = 7, uiMotorDrvDFETDTime = 8, uiSenceShuntRes = 9,
+                uiSenceShuntGain = 10, uMechanicalGearRatio = 11, uiMechanicalGearEffiency = 12, uiBrakeConrolPos = 13,
+                uiBrakeConrolPower = 14,
+            };
+            Config_Value ret = new Config_Value();
+
+            Assert.Equal(0, maintenance.setConfigValue(Id, set));
+            Assert.Equal(0, maintenance.getConfigValue(Id, ref ret));
+            Assert.Equal(set, ret);
+        }
+
+        [Fact]
         public void DeviceInfoIsReadFromTheDeviceArea()
         {
             DeviceInfo ret = new DeviceInfo();
@@ -106,6 +123,23 @@ namespace PmxSerialLibrary.Tests
             Assert.Equal(0, maintenance.setCorrectioStart(Id, 2));
             Assert.Equal(0, maintenance.getCorrectiInfo(ref opt));
             Assert.Equal(2, opt);
+        }
+
+        [Fact]
+        public void CalibrationIsAccepted()
+        {
+            Assert.Equal(0, maintenance.Calibration(Id, 1));
+        }
+
+        [Fact]
+        public void SerialNumberSearchFindsTheServo()
+        {
+            byte id = 0;
+            uint sno = 0;
+
+            Assert.Equal(0, maintenance.p_PmxPrivateCmd.serialNoSearchSynchronize(ref id, ref sno));
+            Assert.Equal(Id, id);
+            Assert.Equal(Serial, sno);
         }
 
         [Fact]

@@ -94,6 +94,34 @@ namespace PmxSerialLibrary.Tests
         }
 
         [Fact]
+        public void ServoAndPwmControlAreReadFromTheirBlocks()
+        {
+            ServoControlParameter servoRet = new ServoControlParameter();
+            PwmControlParameter pwmRet = new PwmControlParameter();
+
+            Assert.Equal(0, pmx.setMemVariableLength(Id, RW_SERVO_BACE_ADDR, new byte[] { 1, 2, 3, 0x10, 0x27, 4, 0x2C, 0x01, 0x90, 0x01 }));
+            Assert.Equal(0, pmx.setMemVariableLength(Id, RW_SUBCOM_BACE_ADDR, Enumerable.Range(0, 8).SelectMany(i => System.BitConverter.GetBytes((ushort)(1000 + i))).ToArray()));
+            Assert.Equal(0, pmx.getServoControl(Id, ref servoRet));
+            Assert.Equal(0, pmx.getPwmControl(Id, ref pwmRet));
+            Assert.Equal(new[] { 1, 2, 3, 10000, 4, 300, 400 }, new[] { servoRet.ucRunMode, servoRet.ucTrajectory, servoRet.ucMotionMode, servoRet.uiPwmFrequency, servoRet.ucPwmMode, servoRet.uigrw_usSF, (int)servoRet.uigrw_usDF });
+            Assert.Equal(new[] { 1000, 1001, 1002, 1003, 1003, 1004, 1005, 1006, 1007 }, new[] { pwmRet.uiPwmMin, pwmRet.uiPwmMax, pwmRet.uiPwmCentor, pwmRet.uiPwmMode, pwmRet.uiPwmChange1, pwmRet.uiPwmChange2, pwmRet.uiPwmChange3, pwmRet.ucDefsultStret, (int)pwmRet.ucDefsultSpeed });
+        }
+
+        [Fact]
+        public void PresentValueReadsTheWholeBlock()
+        {
+            PresentValue ret = new PresentValue();
+            byte[] block = Enumerable.Range(0, 10).SelectMany(i => System.BitConverter.GetBytes((short)(i + 1)))
+                .Concat(System.BitConverter.GetBytes(-100000)).Concat(new byte[] { 0x05 }).ToArray();
+
+            Assert.Equal(0, pmx.setMemVariableLength(Id, R_PRESENTVALUE_BASE_ADDR, block));
+            Assert.Equal(0, pmx.getPresentValue(Id, ref ret));
+            Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 }, new[] { ret.lPosition, ret.lSpeed, ret.iCurrent, ret.iTorque, ret.iPwme, ret.iMotorTemp, ret.iCpuTemp, ret.iInputVolt, ret.iWorkingTime, ret.iEncoderValue });
+            Assert.Equal(-100000, ret.lEncoderCount);
+            Assert.Equal(5, ret.ucHallICState);
+        }
+
+        [Fact]
         public void DeviceInfoGivesModelNameAndVersion()
         {
             PmxDeviceDatas ret = new PmxDeviceDatas();
