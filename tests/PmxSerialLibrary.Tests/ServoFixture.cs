@@ -82,7 +82,7 @@ namespace PmxSerialLibrary.Tests
         protected void reboot(byte id)
         {
             Assert.Equal(0, pmx.reboot(id));
-            Thread.Sleep(1300);
+            Thread.Sleep(1500);
         }
     }
 }
