@@ -126,8 +126,7 @@ namespace PmxSerialLibrary
 
             sdat = serialNoSearchCmd();
             // The reply carries the answering servo's ID in [2] and its serial number as 4 data bytes.
-            byte[] rdat = null;
-            short status = pmxCmdClass.frameSynchronize(sdat.sendData, sdat.sendLength, ref rdat, 8 + 4);
+            short status = pmxCmdClass.frameSynchronize(sdat.sendData, sdat.sendLength, out byte[] rdat, 8 + 4);
             if (status == 0)
             {
                 id = rdat[(int)PmxHardSerialClass.BuffPtr.PtrID];
