@@ -43,8 +43,8 @@ namespace PmxSerialLibrary
         /// </summary>
         public bool Open(string PoartName, int baudrate)
         {
-            // A fresh SerialPort is built on every call and the previous one is not closed here,
-            // so call Close before opening again.
+            // A fresh SerialPort is built on every call; the previous one is closed first.
+            _serialPort.Close();
             _serialPort = new System.IO.Ports.SerialPort();
             try {
                 _serialPort.PortName = PoartName;
@@ -70,6 +70,7 @@ namespace PmxSerialLibrary
         /// </summary>
         public bool Open(string PoartName, int baudrate,System.IO.Ports.Parity parity)
         {
+            _serialPort.Close();
             _serialPort = new System.IO.Ports.SerialPort();
 
             try {

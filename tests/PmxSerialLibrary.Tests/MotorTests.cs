@@ -1,4 +1,6 @@
+using System.IO;
 using System.IO.Ports;
+using System.Linq;
 using Xunit;
 using static PmxSerialLibrary.PmxBaseClass;
 
@@ -14,10 +16,17 @@ namespace PmxSerialLibrary.Tests
         [Fact]
         public void PortClosesOnceAndOpensWithEitherOverload()
         {
+            string pty = File.ResolveLinkTarget(servo.HostPort, false).FullName;
+            int handles() => Directory.GetFiles("/proc/self/fd").Count(fd => { try { return File.ResolveLinkTarget(fd, false)?.FullName == pty; } catch (IOException) { return false; } });
+
+            Assert.True(serial.Open(servo.HostPort, 115200));
+            Assert.True(serial.Open(servo.HostPort, 115200, Parity.None));
+            Assert.Equal(1, handles());
             Assert.True(serial.isOpen());
             Assert.True(serial.Close());
             Assert.False(serial.isOpen());
             Assert.False(serial.Close());
+            Assert.Equal(0, handles());
 
             Assert.True(serial.Open(servo.HostPort, 115200, Parity.None));
             Assert.True(serial.isOpen());
