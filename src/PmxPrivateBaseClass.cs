@@ -51,8 +51,8 @@ namespace PmxSerialLibrary
         public const int P_CORRECTION_ANGLEROUND_ADDR = (P_CORRECTION_ANGLERESOLUTION_ADDR + 2);     //3004
         public const int P_CORRECTION_CCWCORRECVALUE_ADDR = (P_CORRECTION_ANGLEROUND_ADDR + 2);       //3006
         /// <summary>
-        /// The encoder offset offset works out to 0+2+2+2 = 6. It is used as an absolute address in
-        /// the calls below, not added to the 3000 base.
+        /// The encoder offset offset works out to 0+2+2+2+2 = 8. The calls below add it to the 3000
+        /// base.
         /// </summary>
         public const int P_CORRECTION_ENC_OFFSET_ADDR = (P_CORRECTION_CCWCORRECVALUE_ADDR + 2);
         /////////////////////////////////////デバイス情報/////////////////////////////////////////////////
@@ -82,7 +82,7 @@ namespace PmxSerialLibrary
             pushbuf = new byte[P_CORRECTION_ENC_OFFSET_SIZE];
             System.Buffer.BlockCopy(DataBuff, 0, pushbuf, 0, P_CORRECTION_ENC_OFFSET_SIZE);
 
-            ret = p_PmxPrivateCmd.configWriteSynchronize(id, P_CORRECTION_ENC_OFFSET_ADDR, pushbuf);
+            ret = p_PmxPrivateCmd.configWriteSynchronize(id, P_CORRECTION_VALUE_BASE_ADDR + P_CORRECTION_ENC_OFFSET_ADDR, pushbuf);
             return ret;
         }
 
@@ -92,7 +92,7 @@ namespace PmxSerialLibrary
             PmxReceiveDatas recvData;
             recvData = new PmxReceiveDatas();
 
-            ret = p_PmxPrivateCmd.configReadSynchronize(id, P_CORRECTION_ENC_OFFSET_ADDR, P_CORRECTION_ENC_OFFSET_SIZE, ref recvData);
+            ret = p_PmxPrivateCmd.configReadSynchronize(id, P_CORRECTION_VALUE_BASE_ADDR + P_CORRECTION_ENC_OFFSET_ADDR, P_CORRECTION_ENC_OFFSET_SIZE, ref recvData);
             // The copy runs even when the read failed, so on failure DataBuff receives whatever
             // the receive buffer holds.
             System.Buffer.BlockCopy(recvData.receiveData, 0, DataBuff, 0, P_CORRECTION_ENC_OFFSET_SIZE);

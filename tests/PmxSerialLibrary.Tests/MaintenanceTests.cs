@@ -16,10 +16,15 @@ namespace PmxSerialLibrary.Tests
         {
             ushort[] set = Enumerable.Range(0, 36).Select(i => (ushort)(i * 1000 + 7)).ToArray();
             ushort[] ret = new ushort[36];
+            byte[] user = readMemory(P_CORRECTION_ENC_OFFSET_ADDR, P_CORRECTION_ENC_OFFSET_SIZE);
+            byte[] table = new byte[P_CORRECTION_ENC_OFFSET_SIZE];
 
             Assert.Equal(0, maintenance.setEncOffset(Id, set));
             Assert.Equal(0, maintenance.getEncOffset(Id, ref ret));
             Assert.Equal(set, ret);
+            Assert.Equal(user, readMemory(P_CORRECTION_ENC_OFFSET_ADDR, P_CORRECTION_ENC_OFFSET_SIZE));
+            Assert.Equal(0, maintenance.getMemVariableLength(Id, P_CORRECTION_VALUE_BASE_ADDR + P_CORRECTION_ENC_OFFSET_ADDR, ref table));
+            Assert.Equal(set, Enumerable.Range(0, 36).Select(i => System.BitConverter.ToUInt16(table, i * 2)));
         }
 
         [Fact]
