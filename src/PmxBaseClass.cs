@@ -409,11 +409,11 @@ namespace PmxSerialLibrary
             return retBuf.status;
         }
         /// <summary>
-        /// rdop is not passed on; the read always asks for MotorResponse.None.
+        /// rdop is sent as the MotorREAD option, that is the MotorResponse flags to read.
         /// </summary>
         public short getMotorParam(byte id, PmxCmdClass.MotorReadOption rdop, ref PmxCmdClass.PmxReceiveMotorDatas retBuf)
         {
-            retBuf = p_PmxCmdClass.motorReadSynchronize(id, PmxCmdClass.MotorResponse.None);
+            retBuf = p_PmxCmdClass.motorReadSynchronize(id, (PmxCmdClass.MotorResponse)rdop);
             return retBuf.status;
         }
 

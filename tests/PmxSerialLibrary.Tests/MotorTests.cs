@@ -99,8 +99,8 @@ namespace PmxSerialLibrary.Tests
             Assert.Equal(0, pmx.getMotorControl(Id, (byte)(PmxCmdClass.MotorResponse.Temperature | PmxCmdClass.MotorResponse.Voltage), ref ret));
             Assert.Equal(41, ret.Temperature);
             Assert.Equal(11952, ret.Voltage);
-            Assert.Equal(0, pmx.getMotorParam(Id, default, ref ret));
-            Assert.Equal(0, ret.Voltage);
+            Assert.Equal(0, pmx.getMotorParam(Id, (PmxCmdClass.MotorReadOption)PmxCmdClass.MotorResponse.Voltage, ref ret));
+            Assert.Equal(11952, ret.Voltage);
         }
     }
 }
