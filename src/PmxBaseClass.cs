@@ -288,6 +288,10 @@ namespace PmxSerialLibrary
             // The serial number is read first because system writes are addressed with it, along
             // with the bus ID.
             short status = p_PmxCmdClass.systemReadSynchronize(id, ref SNo, ref tSNo, ref Fwver, ref RetTime);
+            if (status != 0)
+            {
+                return status;
+            }
             // The first write carries only the new ID. The last argument is sent as 250 only when
             // this write returns 0.
             status = p_PmxCmdClass.systemWriteSynchronize(id, SNo, setId,-1, -1, -1);
