@@ -979,11 +979,10 @@ namespace PmxSerialLibrary
     
         public short setSystemValue(byte id, SystemParameter setBuf)
         {
-            byte[] sendd = new byte[1];
-            sendd[0] = 0xc8;
+            byte[] sendd = new byte[] { setBuf.ucID, setBuf.ucParity, setBuf.ucBaudrate };
             
-            short status = p_PmxCmdClass.memWriteSynchronize(id, R_MODEL_BASE_ADDR, sendd);
-            return 0;
+            short status = p_PmxCmdClass.memWriteSynchronize(id, RW_SYSTEM_INFO_BASE_ADDR, sendd);
+            return status;
         }
 
         /// <summary>

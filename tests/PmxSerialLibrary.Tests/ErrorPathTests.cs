@@ -17,6 +17,7 @@ namespace PmxSerialLibrary.Tests
 
             Assert.NotEqual(0, pmx.getPosition(9, ref ret));
             Assert.NotEqual(0, pmx.setMemByte(9, 0, 1));
+            Assert.NotEqual(0, pmx.setSystemValue(9, new PmxBaseClass.SystemParameter()));
             Assert.Equal(0u, pmx.getSerialNumber(9));
             Assert.NotEqual(0, maintenance.getConfigMemByte(9, 2000, ref dat));
         }

@@ -59,6 +59,18 @@ namespace PmxSerialLibrary.Tests
         }
 
         [Fact]
+        public void SystemValueIsWrittenToTheSystemInformation()
+        {
+            SystemParameter set = new SystemParameter { ucID = Id, ucParity = 2, ucBaudrate = 5 };
+            byte[] info = readMemory(R_SYSTEM_INFO_BASE_ADDR, R_SYSTEM_INFO_SIZE);
+
+            Assert.Equal(0, pmx.setSystemValue(Id, set));
+            Assert.Equal(new byte[] { Id, 2, 5 }, readMemory(R_SYSTEM_INFO_BASE_ADDR, 3));
+            Assert.Equal(info[3..], readMemory(R_SYSTEM_INFO_BASE_ADDR + 3, R_SYSTEM_INFO_SIZE - 3));
+            Assert.Equal(0, pmx.setMemVariableLength(Id, R_SYSTEM_INFO_BASE_ADDR, info[..3]));
+        }
+
+        [Fact]
         public void FactoryResetRestoresTheSavedParameters()
         {
             Assert.Equal(0, pmx.setMemByte(Id, RW_LIMIT_LOCK_TIMER_ADDR, 9));
