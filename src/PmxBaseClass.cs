@@ -1006,29 +1006,39 @@ namespace PmxSerialLibrary
 
             return status;
         }
-        public short getMemByte(byte id, short addres, byte dat)
+        public short getMemByte(byte id, short addres, ref byte dat)
         {
-            byte[] sendd = new byte[1];
-            sendd[0] = dat;
+            PmxCmdClass.PmxReceiveDatas datas = new PmxCmdClass.PmxReceiveDatas();
 
-            short status = p_PmxCmdClass.memWriteSynchronize(id, addres, sendd);
+            short status = p_PmxCmdClass.memReadSynchronize(id, addres, 1, ref datas);
+            if (status == 0)
+            {
+                dat = datas.receiveData[0];
+            }
 
             return status;
         }
-        public short getMemInt32(byte id, short addres, byte dat)
+        public short getMemInt32(byte id, short addres, ref int dat)
         {
-            byte[] sendd = new byte[1];
-            sendd[0] = dat;
+            PmxCmdClass.PmxReceiveDatas datas = new PmxCmdClass.PmxReceiveDatas();
 
-            short status = p_PmxCmdClass.memWriteSynchronize(id, addres, sendd);
+            short status = p_PmxCmdClass.memReadSynchronize(id, addres, 4, ref datas);
+            if (status == 0)
+            {
+                dat = BitConverter.ToInt32(datas.receiveData, 0);
+            }
 
             return status;
         }
         public short getMemInt162(byte id, short addres, ref short dat)
         {
-            byte[] sendd = new byte[2];
+            PmxCmdClass.PmxReceiveDatas datas = new PmxCmdClass.PmxReceiveDatas();
 
-            short status = p_PmxCmdClass.memWriteSynchronize(id, addres, sendd);
+            short status = p_PmxCmdClass.memReadSynchronize(id, addres, 2, ref datas);
+            if (status == 0)
+            {
+                dat = BitConverter.ToInt16(datas.receiveData, 0);
+            }
 
             return status;
         }

@@ -137,11 +137,22 @@ namespace PmxSerialLibrary.Tests
         public void MemoryWritesReadBack()
         {
             byte[] dat = new byte[3];
+            byte b = 0;
+            short word = 0;
+            int dword = 0;
 
             Assert.Equal(0, pmx.setMemByte(Id, RW_SERVO_BACE_ADDR, 0x5A));
-            Assert.Equal(0, pmx.setMemVariableLength(Id, RW_SERVO_BACE_ADDR + 1, new byte[] { 0xA5, 0x3C }));
+            Assert.Equal(0, pmx.setMemVariableLength(Id, RW_SERVO_BACE_ADDR + 1, new byte[] { 0xA5, 0x3C, 0x81 }));
             Assert.Equal(0, pmx.getMemVariableLength(Id, RW_SERVO_BACE_ADDR, ref dat));
             Assert.Equal(new byte[] { 0x5A, 0xA5, 0x3C }, dat);
+
+            Assert.Equal(0, pmx.getMemByte(Id, RW_SERVO_BACE_ADDR, ref b));
+            Assert.Equal(0, pmx.getMemInt162(Id, RW_SERVO_BACE_ADDR + 1, ref word));
+            Assert.Equal(0, pmx.getMemInt32(Id, RW_SERVO_BACE_ADDR, ref dword));
+            Assert.Equal(0x5A, b);
+            Assert.Equal(0x3CA5, word);
+            Assert.Equal(unchecked((int)0x813CA55A), dword);
+            Assert.Equal(new byte[] { 0x5A, 0xA5, 0x3C, 0x81 }, readMemory(RW_SERVO_BACE_ADDR, 4));
         }
 
         [Fact]
