@@ -174,7 +174,7 @@ namespace PmxSerialLibrary
             retBuf = p_PmxCmdClass.motorWriteSynchronize(id, sendp);
             // result is still 0 here, so the high-byte term adds nothing and the value returned
             // equals retBuf.status.
-            result = (short)((int)retBuf.status + ((int)result) * (0x100));
+            result = (short)(retBuf.status + result * (0x100));
 
             return result; // Return the resulting integer value
         }
@@ -820,14 +820,14 @@ namespace PmxSerialLibrary
         /// </summary>
         public enum MotorControl : byte
         {
-            Position = (byte)1,
-            Speed = (byte)2,
-            Current = (byte)4,
-            Torque = (byte)8,
-            PwmOutPut = (byte)16,
-            Trajectory = (byte)32,
-            ExtPosition = (byte)64,
-            ExtSpeed = (byte)128
+            Position = 1,
+            Speed = 2,
+            Current = 4,
+            Torque = 8,
+            PwmOutPut = 16,
+            Trajectory = 32,
+            ExtPosition = 64,
+            ExtSpeed = 128
         }
 
 

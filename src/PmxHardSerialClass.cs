@@ -54,8 +54,8 @@ namespace PmxSerialLibrary
                 _serialPort.StopBits = System.IO.Ports.StopBits.One;
                 _serialPort.Handshake = System.IO.Ports.Handshake.None;
                 _serialPort.ReadBufferSize = 8000;                           //読み込み用バッファサイズ設定
-                _serialPort.ReadTimeout = (int)200;
-                _serialPort.WriteTimeout = (int)200;
+                _serialPort.ReadTimeout = 200;
+                _serialPort.WriteTimeout = 200;
                 _serialPort.Open();
                 return true;
             }
@@ -81,8 +81,8 @@ namespace PmxSerialLibrary
                 _serialPort.StopBits = System.IO.Ports.StopBits.One;
                 _serialPort.Handshake = System.IO.Ports.Handshake.None;
                 _serialPort.ReadBufferSize = 8000;                           //読み込み用バッファサイズ設定
-                _serialPort.ReadTimeout = (int)200;
-                _serialPort.WriteTimeout = (int)200;
+                _serialPort.ReadTimeout = 200;
+                _serialPort.WriteTimeout = 200;
                 _serialPort.Open();
                 return true;
             }

@@ -530,7 +530,7 @@ namespace PmxSerialLibrary
             //送信データ
             recvData = new PmxReceiveDatas();
 
-            ret = p_PmxPrivateCmd.configReadSynchronize(id, addres, (byte)1, ref recvData);
+            ret = p_PmxPrivateCmd.configReadSynchronize(id, addres, 1, ref recvData);
             if (recvData.status == 0)
             {
                 dat = recvData.receiveData[0];
