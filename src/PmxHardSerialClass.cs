@@ -164,7 +164,7 @@ namespace PmxSerialLibrary
                         for (i = 0; i < revlen; ++i) { dest[i] = 0; }
                         return false;
                     }
-                    catch (Exception e1)
+                    catch (Exception)
                     {
                         _serialPort.DiscardInBuffer();//受信バッファクリア	
                         _serialPort.DiscardOutBuffer();//送信バッファクリア
@@ -225,7 +225,7 @@ namespace PmxSerialLibrary
                         for (i = 0; i < revlen; ++i) { dest[i] = 0; }
                         return false;
                     }
-                    catch (Exception e1)
+                    catch (Exception)
                     {
                         _serialPort.DiscardInBuffer();//受信バッファクリア	
                         _serialPort.DiscardOutBuffer();//送信バッファクリア

@@ -281,7 +281,6 @@ namespace PmxSerialLibrary
         public short setConfigValue(byte id, Config_Value setBuf)
         {
             short ret;
-            int i = 0;
             byte[] pushbuf;             // 送信用バッファ
             byte[] w_uiMotorRatedVol = new byte[2];                // 定格電圧 [×10V]
             byte[] w_uiMotorNoloadCur = new byte[2];               // 承認電流
@@ -457,15 +456,8 @@ namespace PmxSerialLibrary
             return p_PmxPrivateCmd.installStartSynchronize(id, seral);
         }
 
-        /// <summary>
-        /// num and length are read from DataBuf but not used, so DataBuf needs at least 2 bytes or
-        /// it throws. The whole buffer is passed on unchanged.
-        /// </summary>
         public short INSTALL(byte id, UInt32 seral, UInt32 adres, in byte[] DataBuf)
         {
-            byte num =DataBuf[0];
-            byte length = DataBuf[1];
-
             return p_PmxPrivateCmd.installSynchronize(id, seral,adres, DataBuf);
         }
         public short Calibration(byte id, byte opsion)
@@ -561,11 +553,7 @@ namespace PmxSerialLibrary
             //送信データ
             byte[] pushbuf = Array.Empty<byte>();
 
-            byte[] w_uiAngleSprit = new byte[2];
-
-            w_uiAngleSprit = BitConverter.GetBytes(dat);
-
-            pushbuf = pushbuf.Concat(w_uiAngleSprit).ToArray();
+            pushbuf = pushbuf.Concat(BitConverter.GetBytes(dat)).ToArray();
 
             ret = p_PmxPrivateCmd.configWriteSynchronize(id, addres, pushbuf);
             return ret;
