@@ -202,7 +202,7 @@ namespace PmxSerialLibrary
             sendp = new PmxCmdClass.PmxSendMotorDatas();
             sendp.Position = setd;
             // Response is set to 0 explicitly, the same as the option-only commands below.
-            sendp.Response = (PmxCmdClass.MotorResponse)0;
+            sendp.Response = PmxCmdClass.MotorResponse.None;
             retBuf = p_PmxCmdClass.motorWriteSynchronize(id, sendp);
             return retBuf.status;
         }
@@ -222,7 +222,7 @@ namespace PmxSerialLibrary
             PmxCmdClass.PmxSendMotorDatas sendp;
             sendp = new PmxCmdClass.PmxSendMotorDatas();
             sendp.option = PmxCmdClass.MotorWriteOption.TorqueON;
-            sendp.Response = (PmxCmdClass.MotorResponse)0;
+            sendp.Response = PmxCmdClass.MotorResponse.None;
 
             return p_PmxCmdClass.motorWriteSynchronize(id, sendp).status;
         }
@@ -231,7 +231,7 @@ namespace PmxSerialLibrary
             PmxCmdClass.PmxSendMotorDatas sendp;
             sendp = new PmxCmdClass.PmxSendMotorDatas();
             sendp.option = PmxCmdClass.MotorWriteOption.TorqueOFF;
-            sendp.Response = (PmxCmdClass.MotorResponse)0;
+            sendp.Response = PmxCmdClass.MotorResponse.None;
             return p_PmxCmdClass.motorWriteSynchronize(id, sendp).status;
         }
         public short setHold(byte id)
@@ -239,7 +239,7 @@ namespace PmxSerialLibrary
             PmxCmdClass.PmxSendMotorDatas sendp;
             sendp = new PmxCmdClass.PmxSendMotorDatas();
             sendp.option = PmxCmdClass.MotorWriteOption.Hold;
-            sendp.Response = (PmxCmdClass.MotorResponse)0;
+            sendp.Response = PmxCmdClass.MotorResponse.None;
             return p_PmxCmdClass.motorWriteSynchronize(id, sendp).status;
         }
         public short setBrake(byte id)
@@ -247,7 +247,7 @@ namespace PmxSerialLibrary
             PmxCmdClass.PmxSendMotorDatas sendp;
             sendp = new PmxCmdClass.PmxSendMotorDatas();
             sendp.option = PmxCmdClass.MotorWriteOption.Braek;
-            sendp.Response = (PmxCmdClass.MotorResponse)0;
+            sendp.Response = PmxCmdClass.MotorResponse.None;
             return p_PmxCmdClass.motorWriteSynchronize(id, sendp).status;
         }
         public short getID()
@@ -512,7 +512,7 @@ namespace PmxSerialLibrary
             /// </summary>
             public void init()
             {
-                aModelName = new byte[20];
+                aModelName = new byte[R_MODEL_NAME_SIZE];
             }
         }
 
@@ -526,11 +526,11 @@ namespace PmxSerialLibrary
             // retBuf is only filled when the read succeeds; otherwise it is left as passed in.
             if (datas.status == 0)
             {
-                for (int i = 0; i < 20; i++)
+                for (int i = 0; i < R_MODEL_NAME_SIZE; i++)
                 {
                     retBuf.aModelName[i] = datas.receiveData[i];
                 }
-                retBuf.ulModel_Ver = BitConverter.ToUInt32(datas.receiveData, 20);
+                retBuf.ulModel_Ver = BitConverter.ToUInt32(datas.receiveData, R_MODEL_VER_ADDR - R_MODEL_BASE_ADDR);
             }
             return datas.status;
         }
@@ -631,11 +631,11 @@ namespace PmxSerialLibrary
                 {
                     // Each gain block is 16 bytes: Kp at +0, Ki at +4, Kd at +8 and Ku at +12. For
                     // block 2 that means bytes 32, 36, 40 and 44.
-                    retBuf.PidBuff[i].Kp = BitConverter.ToUInt32(datas.receiveData, i * 16);
-                    retBuf.PidBuff[i].Ki = BitConverter.ToUInt32(datas.receiveData, ((i * 16) + 4));
-                    retBuf.PidBuff[i].Kd= BitConverter.ToUInt32(datas.receiveData, ((i * 16) + 8));
+                    retBuf.PidBuff[i].Kp = BitConverter.ToUInt32(datas.receiveData, i * RW_PID_SIZE);
+                    retBuf.PidBuff[i].Ki = BitConverter.ToUInt32(datas.receiveData, ((i * RW_PID_SIZE) + 4));
+                    retBuf.PidBuff[i].Kd= BitConverter.ToUInt32(datas.receiveData, ((i * RW_PID_SIZE) + 8));
                     // The constant used here equals 12, which is the Ku offset inside a block.
-                    retBuf.PidBuff[i].Ku = BitConverter.ToUInt32(datas.receiveData, ((i * 16) + R_PRESENT_CPUTEMP_ADDR));
+                    retBuf.PidBuff[i].Ku = BitConverter.ToUInt32(datas.receiveData, ((i * RW_PID_SIZE) + R_PRESENT_CPUTEMP_ADDR));
                     // Dead-band entry i is at 64 + 2 × i, so i = 3 reads bytes 70 and 71.
                     retBuf.DeadBand[i] = BitConverter.ToInt16(datas.receiveData, RW_DEADBAND_ADDR + (i * 2));
                 }
@@ -700,9 +700,9 @@ namespace PmxSerialLibrary
                     // Each entry has a 1-byte address at i × 6, a 2-byte value at i × 6 + 1 and a
                     // 2-byte gain at i × 6 + 3. Entry 2 reads byte 12, bytes 13 and 14, and bytes
                     // 15 and 16.
-                    retBuf.MiningBuff[i].Adrres = datas.receiveData[i * 6];
-                    retBuf.MiningBuff[i].Value= BitConverter.ToInt16(datas.receiveData, (i * 6)+1);
-                    retBuf.MiningBuff[i].Gain= BitConverter.ToInt16(datas.receiveData, (i * 6)+3);
+                    retBuf.MiningBuff[i].Adrres = datas.receiveData[i * RW_MIXING_SIZE];
+                    retBuf.MiningBuff[i].Value= BitConverter.ToInt16(datas.receiveData, (i * RW_MIXING_SIZE)+1);
+                    retBuf.MiningBuff[i].Gain= BitConverter.ToInt16(datas.receiveData, (i * RW_MIXING_SIZE)+3);
                 }
             }
             return datas.status;
@@ -806,7 +806,7 @@ namespace PmxSerialLibrary
             public uint ulLotNo		;               //EEPROM 1027
             public void init()
             {
-                aModelName = new byte[20];
+                aModelName = new byte[R_MODEL_NAME_SIZE];
             }
         }
     
@@ -904,11 +904,11 @@ namespace PmxSerialLibrary
             short status = p_PmxCmdClass.memReadSynchronize(id, R_STATUS_BASE_ADDR, R_STATUS_SIZE, ref datas);
             if (datas.status == 0)
             {
-                retBuf.ucStatus = datas.receiveData[0];
-                retBuf.ucSystemError = datas.receiveData[1];
-                retBuf.ucMotorError = datas.receiveData[2];
+                retBuf.ucStatus = datas.receiveData[R_STATUS_ADDR];
+                retBuf.ucSystemError = datas.receiveData[R_SYSTEM_ERROR_ADDR];
+                retBuf.ucMotorError = datas.receiveData[R_MOTOR_ERROR_ADDR];
                 // Byte 3 of the block is not read into any field.
-                retBuf.uiErrorAdres = BitConverter.ToUInt16(datas.receiveData, 4);
+                retBuf.uiErrorAdres = BitConverter.ToUInt16(datas.receiveData, R_ERROR_RAM_ADDR);
             }
             return status;
         }
@@ -930,17 +930,17 @@ namespace PmxSerialLibrary
             {
                 // Each 16-bit reading is at its own even offset inside the block that starts at
                 // 300. Position and speed widen into int fields.
-                retBuf.lPosition = BitConverter.ToInt16(datas.receiveData, 0);
-                retBuf.lSpeed = BitConverter.ToInt16(datas.receiveData, 2);
-                retBuf.iCurrent = BitConverter.ToInt16(datas.receiveData, 4);
-                retBuf.iTorque = BitConverter.ToInt16(datas.receiveData, 6);
+                retBuf.lPosition = BitConverter.ToInt16(datas.receiveData, R_PRESENT_POSITION_ADDR);
+                retBuf.lSpeed = BitConverter.ToInt16(datas.receiveData, R_PRESENT_SPEED_ADDR);
+                retBuf.iCurrent = BitConverter.ToInt16(datas.receiveData, R_PRESENT_CURRENT_ADDR);
+                retBuf.iTorque = BitConverter.ToInt16(datas.receiveData, R_PRESENT_TORQUE_ADDR);
                 retBuf.iMotorTemp = BitConverter.ToInt16(datas.receiveData, R_PRESENT_MOTORTEMP_ADDR);
                 retBuf.iCpuTemp = BitConverter.ToInt16(datas.receiveData, R_PRESENT_CPUTEMP_ADDR);
                 retBuf.iInputVolt = BitConverter.ToInt16(datas.receiveData, R_PRESENT_IINPUTVOLT_ADDR);
                 retBuf.iWorkingTime = BitConverter.ToInt16(datas.receiveData, R_PRESENT_IWORKINGTIME_ADDR);
                 retBuf.iEncoderValue = BitConverter.ToUInt16(datas.receiveData, R_PRESENT_ENCODERVALUE_ADDR);
                 retBuf.lEncoderCount = BitConverter.ToInt32(datas.receiveData, R_PRESENT_ENCODERCOUNT_ADDR);
-                retBuf.ucHallICState = datas.receiveData[24];
+                retBuf.ucHallICState = datas.receiveData[R_PRESENT_HALLICSTATE_ADDR];
                 retBuf.iPwme = BitConverter.ToInt16(datas.receiveData, R_PRESENT_PWM_ADDR);
             }
             return datas.status;
