@@ -634,8 +634,7 @@ namespace PmxSerialLibrary
                     retBuf.PidBuff[i].Kp = BitConverter.ToUInt32(datas.receiveData, i * RW_PID_SIZE);
                     retBuf.PidBuff[i].Ki = BitConverter.ToUInt32(datas.receiveData, ((i * RW_PID_SIZE) + 4));
                     retBuf.PidBuff[i].Kd= BitConverter.ToUInt32(datas.receiveData, ((i * RW_PID_SIZE) + 8));
-                    // The constant used here equals 12, which is the Ku offset inside a block.
-                    retBuf.PidBuff[i].Ku = BitConverter.ToUInt32(datas.receiveData, ((i * RW_PID_SIZE) + R_PRESENT_CPUTEMP_ADDR));
+                    retBuf.PidBuff[i].Ku = BitConverter.ToUInt32(datas.receiveData, ((i * RW_PID_SIZE) + 12));
                     // Dead-band entry i is at 64 + 2 × i, so i = 3 reads bytes 70 and 71.
                     retBuf.DeadBand[i] = BitConverter.ToInt16(datas.receiveData, RW_DEADBAND_ADDR + (i * 2));
                 }

@@ -570,7 +570,7 @@ namespace PmxSerialLibrary
             short ret = 1;
             byte[] rdata = new byte[100];
             PmxBaseClass s = new PmxBaseClass();
-            ret = s.ReceivingWait(ref rdata, P_CONFIG_MOTORRES_ADDR);
+            ret = s.ReceivingWait(ref rdata, 10);
             if (ret == 0)
             {
                 // Accepts only frames whose first two bytes are 0xFC and whose byte 4 is 0xFA. The
